@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using System.Threading;
+
+namespace CGE
+{
+    public class Engine
+    {
+        private static Thread main;
+        private static int interval = 1000;
+
+        public static void cls(ConsoleColor color)
+        {
+            Console.BackgroundColor = color;
+            Console.Clear();
+        }
+
+        public static void drawPoint(char symbol, ConsoleColor color, Point p)
+        {
+            using (Color c = new Color(color))
+            {
+                // Each cell is two console columns wide, so x is doubled; point (3, 5) lands at
+                // column 6, row 5.
+                Console.SetCursorPosition(p.x * 2, p.y);
+                Console.Write(symbol);
+                // The cursor is parked at the origin after every draw so it never sits inside the
+                // drawn area.
+                Console.SetCursorPosition(0, 0);
+            }
+        }
+
+        public static void drawText(string str, ConsoleColor color, Rect r)
+        {
+            using (Color c = new Color(color))
+            {
+                int x = r.x * 2;
+                int y = r.y;
+                // A zero or negative width or height draws nothing, which also avoids an endless
+                // loop on empty rows.
+                for (int i = 0; r.width > 0 && r.height > 0; i++)
+                {
+                    if (i >= r.height)
+                        return;
+                    // Text is split into rows of width characters and stops at the first row that
+                    // would start past the end of the string.
+                    if (str.Length <= i * r.width)
+                        return;
+
+                    Console.SetCursorPosition(x, y + i);
+                    int remainLength = Math.Min(r.width, str.Length - i * r.width);
+                    for (int j = 0; j < remainLength; j++)
+                    {
+                        char ch = str[i * r.width + j];
+                        Console.Write(ch);
+                        // Characters below 128 take one column, so a space is added to fill the
+                        // two-column cell; wider characters fill it alone.
+                        if (ch < 128)
+                            Console.Write(' ');
+                    }
+                }
+            }
+        }
+
+        public static void drawLine(char symbol, ConsoleColor color, Rect r)
+        {
+            using (Color c = new Color(color))
+            {
+            }
+        }
+
+        /// <summary>
+        /// Border only: top and bottom rows are full width, middle rows get one symbol at each
+        /// edge. Heights of 1 or 2 leave no middle rows.
+        /// </summary>
+        public static void drawRect(char symbol, ConsoleColor color, Rect r)
+        {
+            using (Color c = new Color(color))
+            {
+                Console.SetCursorPosition(r.x * 2, r.y);
+                Console.Write(new string(symbol, r.width));
+                for (int i = 1; i < r.height - 1; i++)
+                {
+                    Console.SetCursorPosition((r.x) * 2, (r.y + i));
+                    Console.Write(symbol);
+                    // The right edge is the last two-column cell: x 2, width 4 puts it at column 4
+                    // + 8 - 2 = 10.
+                    Console.SetCursorPosition(r.x * 2 + r.width * 2 - 2, (r.y + i));
+                    Console.Write(symbol);
+                }
+                Console.SetCursorPosition(r.x * 2, r.y + r.height - 1);
+                Console.Write(new string(symbol, r.width));
+                Console.SetCursorPosition(0, 0);
+            }
+        }
+
+        public static void fillRect(char symbol, ConsoleColor color, Rect r)
+        {
+            using (Color c = new Color(color))
+            {
+                string str = new string(symbol, r.width);
+                for (int i = 0; i < r.height; i++)
+                {
+                    Console.SetCursorPosition((r.x) * 2, (r.y + i));
+                    Console.Write(str);
+                }
+                Console.SetCursorPosition(0, 0);
+            }
+        }
+
+        /// <summary>
+        /// Blocks on key reads forever; the key is passed upper-cased so scripts only see one case.
+        /// </summary>
+        private static void GameInput(object state)
+        {
+            while (true)
+            {
+                ConsoleKeyInfo k = Console.ReadKey(true);
+                // Takes the same lock object as any other caller locking on the Engine type, so a
+                // key handler never overlaps code held under that lock.
+                lock (typeof(Engine))
+                {
+                    EngineImport.keypress(k.KeyChar.ToString().ToUpper());
+                }
+                Thread.Sleep(0);
+            }
+        }
+
+        public static void Start()
+        {
+            main = Thread.CurrentThread;
+            cls(Console.BackgroundColor);
+            // Game ticks and input run on separate pool threads; the caller's thread is kept so
+            // quit can interrupt it.
+            ThreadPool.QueueUserWorkItem(GameRun);
+            ThreadPool.QueueUserWorkItem(GameInput);
+        }
+
+        private static void GameRun(object state)
+        {
+            EngineImport.gameInit();
+            do
+            {
+                long tbegin = DateTime.Now.Ticks;
+                EngineImport.gameLoop();
+                // Ticks are 100 ns, so dividing by 10000 gives milliseconds; the tick sleeps for
+                // whatever remains of the interval.
+                int tprocess = (int)(DateTime.Now.Ticks - tbegin) / 10000;
+                if (interval > tprocess)
+                {
+                    Thread.Sleep(interval - tprocess);
+                }
+            } while (true);
+        }
+
+        public static void setTitle(string title)
+        {
+            Console.Title = title;
+        }
+
+        /// <summary>
+        /// Speed is ticks per second: speed 4 gives an interval of 250 ms.
+        /// </summary>
+        public static void setSpeed(double speed)
+        {
+            double v = 1000 / speed;
+            interval = Convert.ToInt32(v);
+        }
+
+        public static void quit()
+        {
+            if (main != null)
+            {
+                main.Interrupt();
+            }
+        }
+    }
+}
