@@ -115,8 +115,8 @@ namespace CGE
             while (true)
             {
                 ConsoleKeyInfo k = Console.ReadKey(true);
-                // Takes the same lock object as any other caller locking on the Engine type, so a
-                // key handler never overlaps code held under that lock.
+                // Takes the same lock as GameRun's gameInit and gameLoop, so a key handler never
+                // overlaps them on the one Lua state.
                 lock (typeof(Engine))
                 {
                     EngineImport.keypress(k.KeyChar.ToString().ToUpper());
@@ -137,11 +137,17 @@ namespace CGE
 
         private static void GameRun(object state)
         {
-            EngineImport.gameInit();
+            lock (typeof(Engine))
+            {
+                EngineImport.gameInit();
+            }
             do
             {
                 long tbegin = DateTime.Now.Ticks;
-                EngineImport.gameLoop();
+                lock (typeof(Engine))
+                {
+                    EngineImport.gameLoop();
+                }
                 // Ticks are 100 ns, so dividing by 10000 gives milliseconds; the tick sleeps for
                 // whatever remains of the interval.
                 int tprocess = (int)(DateTime.Now.Ticks - tbegin) / 10000;

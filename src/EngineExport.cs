@@ -1,5 +1,5 @@
 using System;
-using LuaInterface;
+using NLua;
 
 namespace CGE
 {
@@ -45,7 +45,7 @@ namespace CGE
         {
             // The title goes through the strings file, so it may be a key or literal text.
             Engine.setTitle(Strings.StringAt((string)table["title"]));
-            Engine.setSpeed((double)table["speed"]);
+            Engine.setSpeed(Convert.ToDouble(table["speed"]));
         }
 
         [Export]

@@ -1,4 +1,4 @@
-using LuaInterface;
+using NLua;
 using System.Threading;
 
 namespace CGE
@@ -18,7 +18,7 @@ namespace CGE
         {
             if (lua == null)
                 return;
-            LuaFunction func = lua.GetFunction("keypress");
+            LuaFunction func = lua["keypress"] as LuaFunction;
             if (func != null)
             {
                 func.Call(key);
@@ -37,7 +37,7 @@ namespace CGE
         {
             if (lua == null)
                 return;
-            LuaFunction func = lua.GetFunction("gameLoop");
+            LuaFunction func = lua["gameLoop"] as LuaFunction;
             if (func != null)
             {
                 func.Call();
@@ -52,7 +52,7 @@ namespace CGE
             {
                 Thread.Sleep(100);
             }
-            LuaFunction func = lua.GetFunction("gameInit");
+            LuaFunction func = lua["gameInit"] as LuaFunction;
             if (func != null)
             {
                 func.Call();

@@ -1,6 +1,7 @@
 using System;
-using LuaInterface;
+using NLua;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 
 namespace CGE
@@ -21,7 +22,8 @@ namespace CGE
             Engine.Start();
 
             Lua lua = new Lua();
-            EngineImport.setLua(lua);
+            // Script files are UTF-8, so text beyond ASCII reaches drawText and set as written.
+            lua.State.Encoding = Encoding.UTF8;
             MethodInfo[] methodInfoArray = typeof(EngineExport).GetMethods();
             foreach (MethodInfo methodInfo in methodInfoArray)
             {
@@ -32,8 +34,17 @@ namespace CGE
             }
 
             lua.DoFile("entry.lua");
+            // Handed on once the script has loaded, so no callback uses the state while DoFile does.
+            EngineImport.setLua(lua);
 
-            Thread.Sleep(-1);
+            try
+            {
+                Thread.Sleep(-1);
+            }
+            catch (ThreadInterruptedException)
+            {
+                // quit interrupts the sleep; returning here ends the program with exit code 0.
+            }
 
 #if DEBUG
 #else
