@@ -61,10 +61,26 @@ namespace CGE
             }
         }
 
+        /// <summary>
+        /// Straight line from the rect's first cell (x, y) to its last (x + width - 1,
+        /// y + height - 1): the longer side advances one cell a step and the shorter follows,
+        /// rounded. A zero or negative width or height draws nothing, as in drawText.
+        /// </summary>
         public static void drawLine(char symbol, ConsoleColor color, Rect r)
         {
             using (Color c = new Color(color))
             {
+                if (r.width < 1 || r.height < 1)
+                    return;
+                int steps = Math.Max(r.width, r.height) - 1;
+                for (int i = 0; i <= steps; i++)
+                {
+                    int x = r.x + (steps == 0 ? 0 : (2 * i * (r.width - 1) + steps) / (2 * steps));
+                    int y = r.y + (steps == 0 ? 0 : (2 * i * (r.height - 1) + steps) / (2 * steps));
+                    Console.SetCursorPosition(x * 2, y);
+                    Console.Write(symbol);
+                }
+                Console.SetCursorPosition(0, 0);
             }
         }
 

@@ -41,6 +41,12 @@ namespace CGE
         }
 
         [Export]
+        public static void drawLine(int symbolIndex, LuaTable table)
+        {
+            Engine.drawLine(Symbols.CharAt(symbolIndex), GetColor(table), GetRect(table));
+        }
+
+        [Export]
         public static void set(LuaTable table)
         {
             // The title goes through the strings file, so it may be a key or literal text.
