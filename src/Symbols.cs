@@ -4,7 +4,8 @@ using System.IO;
 namespace CGE
 {
     /// <summary>
-    /// Symbol table indexed by position; symbols.txt is created with the default set when absent.
+    /// Symbol table indexed by position; symbols.txt is created with the default set when absent and
+    /// its folder can be written; the default set is used either way.
     /// </summary>
     public class Symbols
     {
@@ -17,7 +18,14 @@ namespace CGE
             if (!File.Exists(path))
             {
                 chars = defaultString.ToCharArray();
-                File.AppendAllText(path, defaultString);
+                try
+                {
+                    File.AppendAllText(path, defaultString);
+                }
+                catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
+                {
+                    // A folder that can't be written keeps the default set in memory alone.
+                }
             }
             else
             {
