@@ -159,14 +159,14 @@ namespace CGE
             }
             do
             {
-                long tbegin = DateTime.Now.Ticks;
+                long tbegin = DateTime.UtcNow.Ticks;
                 lock (typeof(Engine))
                 {
                     EngineImport.gameLoop();
                 }
                 // Ticks are 100 ns, so dividing by 10000 gives milliseconds; the tick sleeps for
                 // whatever remains of the interval.
-                int tprocess = (int)(DateTime.Now.Ticks - tbegin) / 10000;
+                int tprocess = (int)(DateTime.UtcNow.Ticks - tbegin) / 10000;
                 if (interval > tprocess)
                 {
                     Thread.Sleep(interval - tprocess);
