@@ -164,9 +164,8 @@ namespace CGE
                 {
                     EngineImport.gameLoop();
                 }
-                // Ticks are 100 ns, so dividing by 10000 gives milliseconds; the tick sleeps for
-                // whatever remains of the interval.
-                int tprocess = (int)(DateTime.UtcNow.Ticks - tbegin) / 10000;
+                // The tick sleeps for whatever remains of the interval.
+                int tprocess = (int)((DateTime.UtcNow.Ticks - tbegin) / TimeSpan.TicksPerMillisecond);
                 if (interval > tprocess)
                 {
                     Thread.Sleep(interval - tprocess);
