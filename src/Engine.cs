@@ -96,11 +96,11 @@ namespace CGE
                 Console.Write(new string(symbol, r.width));
                 for (int i = 1; i < r.height - 1; i++)
                 {
-                    Console.SetCursorPosition((r.x) * 2, (r.y + i));
+                    Console.SetCursorPosition(r.x * 2, r.y + i);
                     Console.Write(symbol);
                     // The right edge is the last two-column cell: x 2, width 4 puts it at column 4
                     // + 8 - 2 = 10.
-                    Console.SetCursorPosition(r.x * 2 + r.width * 2 - 2, (r.y + i));
+                    Console.SetCursorPosition(r.x * 2 + r.width * 2 - 2, r.y + i);
                     Console.Write(symbol);
                 }
                 Console.SetCursorPosition(r.x * 2, r.y + r.height - 1);
@@ -116,7 +116,7 @@ namespace CGE
                 string str = new string(symbol, r.width);
                 for (int i = 0; i < r.height; i++)
                 {
-                    Console.SetCursorPosition((r.x) * 2, (r.y + i));
+                    Console.SetCursorPosition(r.x * 2, r.y + i);
                     Console.Write(str);
                 }
                 Console.SetCursorPosition(0, 0);
@@ -183,8 +183,7 @@ namespace CGE
         /// </summary>
         public static void setSpeed(double speed)
         {
-            double v = 1000 / speed;
-            interval = Convert.ToInt32(v);
+            interval = Convert.ToInt32(1000 / speed);
         }
 
         public static void quit()

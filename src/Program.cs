@@ -24,8 +24,7 @@ namespace CGE
             Lua lua = new Lua();
             // Script files are UTF-8, so text beyond ASCII reaches drawText and set as written.
             lua.State.Encoding = Encoding.UTF8;
-            MethodInfo[] methodInfoArray = typeof(EngineExport).GetMethods();
-            foreach (MethodInfo methodInfo in methodInfoArray)
+            foreach (MethodInfo methodInfo in typeof(EngineExport).GetMethods())
             {
                 if (methodInfo.IsDefined(typeof(ExportAttribute), false))
                 {
