@@ -36,14 +36,14 @@ namespace CGE
         /// <summary>
         /// An unknown key is returned unchanged, so scripts may pass literal text.
         /// </summary>
-        public static string StringAt(string index)
+        public static string StringAt(string key)
         {
-            if (resources != null && resources.ContainsKey(index))
+            if (resources != null && resources.ContainsKey(key))
             {
-                return resources[index];
+                return resources[key];
             }
             else
-                return index;
+                return key;
         }
     }
 }
