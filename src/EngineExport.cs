@@ -23,9 +23,9 @@ namespace CGE
         }
 
         [Export]
-        public static void drawText(string stringIndex, LuaTable table)
+        public static void drawText(string stringKey, LuaTable table)
         {
-            Engine.drawText(Strings.StringAt(stringIndex), GetColor(table), GetRect(table));
+            Engine.drawText(Strings.StringAt(stringKey), GetColor(table), GetRect(table));
         }
 
         [Export]
